@@ -249,10 +249,7 @@ namespace tsActivate
                     {
                         // Save state of Suite Services, SuiteScripting or TsSvr in registry
                         string sFeatureState = FEATURE_STATE_ADVERTISE;
-                        // The value is named after the feature, but ReinstallFeature reads only
-                        // the TsSvrState value, so it sees a match only when sFeature is
-                        // "TsSvrState" or the single-argument overload wrote it.
-                        SetFeatureStateInReg(sFeature, sFeatureState);
+                        SetFeatureStateInReg(sFeatureState);
                         Trace.WriteLine(string.Format("Feature State set to {0} in TsSvrState value under {1} key in the registry.", sFeatureState, SUITE_CHAINER_REG_KEY));
 
                         // Set Install Level to installed any Suite Service features
