@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using NUnit.Framework;
 using tsActivate;
 
@@ -9,7 +10,7 @@ namespace ScreenWriter.UnitTests
     {
         public UnitTests()
         {
-            _supportDir = GetType().Assembly.Location;
+            _supportDir = Path.GetDirectoryName(GetType().Assembly.Location);
         }
 
         private string _xmlFile = "AccActivation.xml";
@@ -19,8 +20,7 @@ namespace ScreenWriter.UnitTests
         [Test]
         public void DoActivateScreens()
         {
-            // _supportDir holds the test assembly's file path, not its folder, so ResolveAssembly
-            // combines names onto a file path; a false return fails the test.
+            // A false return fails the test.
             if (!_screenWriter.ActivateApps(_xmlFile, _supportDir))
             {
                 throw new Exception("ActivateApps failed!");
