@@ -128,9 +128,17 @@ namespace tsActivate
                 }
                 else
                 {
-                    // Overwrite is true, so a fresh activation file always replaces the copy left
-                    // by an earlier run.
-                    File.Copy(XmlFile, testFile, true);
+                    // A fresh activation file always replaces the copy left by an earlier run. It is
+                    // read whole before the copy is written, so the copy itself may be given; a
+                    // failed copy only gets logged, and the given file is still used.
+                    try
+                    {
+                        File.WriteAllBytes(testFile, File.ReadAllBytes(XmlFile));
+                    }
+                    catch (Exception e)
+                    {
+                        WriteLogString(string.Format("Could not copy to:\t\t\t{0}\n{1}", testFile, e.Message));
+                    }
                 }
 
                 // Must be set before DeSerialize, because loading its dependencies can fire

@@ -44,6 +44,7 @@ namespace ScreenWriter.UnitTests
             {
                 File.Copy(ActivationFile, wininstCopy, true);
                 Assert.IsTrue(screenWriter.ActivateApps("Missing.xml", TestContext.CurrentContext.TestDirectory));
+                Assert.IsTrue(screenWriter.ActivateApps(wininstCopy, TestContext.CurrentContext.TestDirectory), "the copy itself is given");
 
                 File.Delete(wininstCopy);
                 Assert.IsFalse(screenWriter.ActivateApps("Missing.xml", TestContext.CurrentContext.TestDirectory));
