@@ -40,8 +40,7 @@ namespace tsActivate
 
         public ScreenWriter()
         {
-            // The handler stays on the current AppDomain for the life of the process, so it still
-            // runs after this instance is disposed.
+            // Dispose removes the handler again.
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(ResolveAssembly);
         }        
 
@@ -64,6 +63,7 @@ namespace tsActivate
             try
             {
                 Trace.WriteLine("ScreenWriter Dispose");
+                AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(ResolveAssembly);
 
                 if (_LogFileStream != null)
                 {
@@ -424,6 +424,7 @@ namespace tsActivate
                 registryKey.SetValue("TsSvrState", sFeatureState);
                 Trace.WriteLine(string.Format("SetValue(TsSvrState, {0}) - TsSvrState set under {1} registry key.",
                                               sFeatureState, SUITE_CHAINER_REG_KEY));
+                registryKey.Close();
             }
         }
 
@@ -439,6 +440,7 @@ namespace tsActivate
                 registryKey.SetValue(sFeature, sFeatureState);
                 Trace.WriteLine(string.Format("SetValue({0}, {1}) - {0} set under {2} registry key.",
                                               sFeature, sFeatureState, SUITE_CHAINER_REG_KEY));
+                registryKey.Close();
             }
         }
 
@@ -458,6 +460,7 @@ namespace tsActivate
                 Trace.WriteLine(string.Format(
                                   "GetValue(TsSvrState) - TsSvrState value {0} obtained from registry.",
                                   sFeatureState));
+                registryKey.Close();
             }
             return sFeatureState;
         }
@@ -471,6 +474,7 @@ namespace tsActivate
                 // If the key exists without this value, ToString throws a NullReferenceException,
                 // which ActivateApps catches and treats as a failed run.
                 screenFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\Accounting" + @"\" + @"Screen" + @"\";
+                HklmKey.Close();
             }
             return screenFolder;
         }
@@ -482,6 +486,7 @@ namespace tsActivate
             if (HklmKey != null)
             {
                 accountingFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\" + @"Accounting" + @"\";
+                HklmKey.Close();
             }
             return accountingFolder;
         }
