@@ -108,18 +108,18 @@ namespace tsActivate
                 // The data-folder copy is both the copy target and the fallback source; if
                 // GetWininstFolder returns empty, this is a bare file name relative to the working
                 // directory.
-                string testFile = Path.Combine(GetWininstFolder(), "AccActivation.xml");
+                string wininstCopy = Path.Combine(GetWininstFolder(), "AccActivation.xml");
 
                 if (!File.Exists(XmlFile))
                 {
                     WriteLogString(string.Format("Could not find:\t\t\t{0}", XmlFile));
-                    WriteLogString(string.Format("Looking for activation file:\t\t\t{0}", testFile));
+                    WriteLogString(string.Format("Looking for activation file:\t\t\t{0}", wininstCopy));
 
-                    if (File.Exists(testFile))
+                    if (File.Exists(wininstCopy))
                     {
-                        WriteLogString(string.Format("Found file:\t\t\t{0}", testFile));
+                        WriteLogString(string.Format("Found file:\t\t\t{0}", wininstCopy));
 
-                        XmlFile = testFile;
+                        XmlFile = wininstCopy;
                     }
                     else
                     {
@@ -133,11 +133,11 @@ namespace tsActivate
                     // failed copy only gets logged, and the given file is still used.
                     try
                     {
-                        File.WriteAllBytes(testFile, File.ReadAllBytes(XmlFile));
+                        File.WriteAllBytes(wininstCopy, File.ReadAllBytes(XmlFile));
                     }
                     catch (Exception e)
                     {
-                        WriteLogString(string.Format("Could not copy to:\t\t\t{0}\n{1}", testFile, e.Message));
+                        WriteLogString(string.Format("Could not copy to:\t\t\t{0}\n{1}", wininstCopy, e.Message));
                     }
                 }
 
@@ -340,10 +340,10 @@ namespace tsActivate
             try
             {
                 // Check to see if there is Suite Server
-                string sFeatureId = GetFeatureStateFromReg();
-                Trace.WriteLine(string.Format("TsSvr Feature State = {0}", sFeatureId));
+                string sFeatureState = GetFeatureStateFromReg();
+                Trace.WriteLine(string.Format("TsSvr Feature State = {0}", sFeatureState));
 
-                if (sFeatureId == FEATURE_STATE_ADVERTISE)
+                if (sFeatureState == FEATURE_STATE_ADVERTISE)
                 {
                     // Reinstallation flags set to initialization string, which reinstall all.
                     uint uiReinstallMode = TsMsiApiAssembly.TsMsiApi.REINSTALLMODE_FILEEQUALVERSION
@@ -508,11 +508,11 @@ namespace tsActivate
                     int iNumUses = System.Convert.ToInt32(NumUses, 10);
                     int iActivationCode = System.Convert.ToInt32(ActivationCode, 10);
 
-                    string accoutingFolder = GetAccountingFolder();
+                    string accountingFolder = GetAccountingFolder();
 
                     // The suite's Accounting folder is passed as the native tempScreenFolder
                     // argument; the last argument useZero is always 0.
-                    iRet = TSD_SaveActivation(ScreenName, accoutingFolder, RegistrationName, iNumUses, iActivationCode,
+                    iRet = TSD_SaveActivation(ScreenName, accountingFolder, RegistrationName, iNumUses, iActivationCode,
                                               0);
                 }
             }
