@@ -244,7 +244,7 @@ namespace tsActivate
                             sMessage = TsMsiApiAssembly.TsMsiApi.ERROR_MSG_UNKNOWN_FEATURE;
                             break;
                     }
-                    sMessage = string.Format("\t**** Error {0}: {1} ****", Convert.ToInt32(uiRet).ToString(), sMessage);
+                    sMessage = string.Format("\t**** Error {0}: {1} ****", uiRet, sMessage);
                     Trace.WriteLine(sMessage);
                     WriteLogString(sMessage) ;
                 }
@@ -279,7 +279,7 @@ namespace tsActivate
                                     sMessage = TsMsiApiAssembly.TsMsiApi.ERROR_MSG_FUNCTION_FAILED;
                                     break;
                             }
-                            sMessage = string.Format("\t**** Error {0}: {1} ****", Convert.ToInt32(uiRet).ToString(), sMessage);
+                            sMessage = string.Format("\t**** Error {0}: {1} ****", uiRet, sMessage);
                             Trace.WriteLine(sMessage);
                             WriteLogString(sMessage);
                         }
@@ -313,7 +313,7 @@ namespace tsActivate
                                     sMessage = TsMsiApiAssembly.TsMsiApi.ERROR_MSG_UNKNOWN_FEATURE;
                                     break;
                             }
-                            sMessage = string.Format("\t**** Error {0}: {1} ****", Convert.ToInt32(uiRet).ToString(), sMessage);
+                            sMessage = string.Format("\t**** Error {0}: {1} ****", uiRet, sMessage);
                             Trace.WriteLine(sMessage);
                             WriteLogString(sMessage);
                         }
@@ -352,15 +352,15 @@ namespace tsActivate
                                              | TsMsiApiAssembly.TsMsiApi.REINSTALLMODE_USERDATA;
 
                     Trace.WriteLine(string.Format("Call MsiReinstallFeature(sProduct={0},sFeature={1},uiReinstallMode={2})",
-                                                  sProduct, sFeature, Convert.ToInt32(uiReinstallMode)));
+                                                  sProduct, sFeature, uiReinstallMode));
                     // The reinstall runs only when the registry value equals "Advertise", exactly
                     // and case-sensitively.
                     int uiRet = TsMsiApiAssembly.TsMsiApi.MsiReinstallFeature(sProduct, sFeature, uiReinstallMode);
 
                     if (0 != uiRet )
                     {
-                        Trace.WriteLine(string.Format("\tMsiReinstallFeature Failed"));
-                        WriteLogString(string.Format("\tMsiSReinstallFeature Failed"));
+                        Trace.WriteLine("\tMsiReinstallFeature Failed");
+                        WriteLogString("\tMsiSReinstallFeature Failed");
                         string sMessage;
                         switch (uiRet)
                         {
@@ -389,7 +389,7 @@ namespace tsActivate
                                 sMessage = TsMsiApiAssembly.TsMsiApi.ERROR_MSG_INSTALL_FAILURE;
                                 break;
                         }
-                        sMessage = string.Format("\t**** Error {0}: {1} ****", Convert.ToInt32(uiRet).ToString(), sMessage);
+                        sMessage = string.Format("\t**** Error {0}: {1} ****", uiRet, sMessage);
                         Trace.WriteLine(sMessage);
                         WriteLogString(sMessage);
                     }
