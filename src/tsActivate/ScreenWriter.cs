@@ -473,7 +473,7 @@ namespace tsActivate
             {
                 // If the key exists without this value, ToString throws a NullReferenceException,
                 // which ActivateApps catches and treats as a failed run.
-                screenFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\Accounting" + @"\" + @"Screen" + @"\";
+                screenFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\Accounting\Screen\";
                 HklmKey.Close();
             }
             return screenFolder;
@@ -485,7 +485,7 @@ namespace tsActivate
             RegistryKey HklmKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Timberline\General");
             if (HklmKey != null)
             {
-                accountingFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\" + @"Accounting" + @"\";
+                accountingFolder = HklmKey.GetValue("Application Data Directory").ToString() + @"\Accounting\";
                 HklmKey.Close();
             }
             return accountingFolder;
